@@ -19,6 +19,12 @@ namespace CustomerPluginApp
         public string uri { get; set; }
     }
 
+    public class Error
+    {
+        public string code { get; set; }
+        public string message { get; set; }
+    }
+
     public class Result
     {
         public Meeting meeting { get; set; }

@@ -20,6 +20,7 @@ namespace CustomerPluginApp
         {
             InitGlobalparamsForLog ();
             log_fle_path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\EvdezaMeeting\\log\\cxpluginapp" + FILE_EXT;
+            Directory.CreateDirectory(Path.GetDirectoryName(log_fle_path));
             String buffer = log_fle_path + " is created.";
             if (!File.Exists(log_fle_path))
             {
