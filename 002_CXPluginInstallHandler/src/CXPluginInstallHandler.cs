@@ -25,7 +25,9 @@ namespace CXPluginInstallHandler
             string srcDir = (Context.Parameters["srcDir"] ?? string.Empty).Replace("\"", string.Empty);
             srcDir = Regex.Replace(srcDir, @"(\\+)$", "$1$1");
             string arguments = " -INSTALL" + " -srcDir " + '"' + srcDir + '"';
-            ExecuteAppAsAdmin(cxplugintmpfilepath + "\\CXPluginInstallHelper.exe", IsUserAdmin, arguments);
+            // Throwing makes the host roll the install back instead of reporting it done.
+            if (!ExecuteAppAsAdmin(cxplugintmpfilepath + "\\CXPluginInstallHelper.exe", IsUserAdmin, arguments))
+                throw new InstallException("CXPluginInstallHelper.exe -INSTALL could not be run");
             base.Install(stateSaver);
         }
 

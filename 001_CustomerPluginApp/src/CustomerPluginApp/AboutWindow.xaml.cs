@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
@@ -91,6 +92,7 @@ namespace CustomerPluginApp
             catch (Exception exp)
             {
                 status = false;
+                update_status_value = JoinSession.UPDATE_STATUS.UPDATE_FAILED;
                 App.log.Info(String.Format("Exception occurred msg:{0} - exc:{1} - inn_exc:{2}", exp.Message, exp.ToString(), exp.InnerException?.ToString()));
                 ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.WIN_ERROR, exp.GetType().ToString(), exp.Message);
             }
@@ -154,11 +156,15 @@ namespace CustomerPluginApp
         {
             try
             {
-                String exeDir = Environment.GetCommandLineArgs()[0];
+                String[] cmdline_args = Environment.GetCommandLineArgs();
+                String exeDir = cmdline_args[0];
+                // The flags (-org, -wsn) are handed on, each quoted, so the new build keeps the title
+                // and the server.
+                String arguments = String.Join(" ", cmdline_args.Skip(1).Select(arg => "\"" + arg + "\""));
 
-                App.log.Info(String.Format("Restarting app after update with cmd_line:{0}", exeDir));
+                App.log.Info(String.Format("Restarting app after update with cmd_line:{0} {1}", exeDir, arguments));
                 App.Current.Shutdown();
-                Process.Start(exeDir);
+                Process.Start(exeDir, arguments);
             }
             catch (Exception exp)
             {

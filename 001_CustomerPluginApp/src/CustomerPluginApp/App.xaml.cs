@@ -120,6 +120,8 @@ namespace CustomerPluginApp {
                 one_app_mutex = new System.Threading.Mutex(true, @"EVDEZA_ASSIST_CXPLUGIN_APP", out created_new);
                 if (!created_new) {
 
+                    // This process does not own the mutex, so OnAppExit has none to release.
+                    one_app_mutex = null;
                     log.Info("Already an instance of the app running. So quitting the current instance");
 
                     // The current process has shown no window yet, so its handle is zero and it is
@@ -137,6 +139,7 @@ namespace CustomerPluginApp {
                         }
                     }
                     Application.Current.Shutdown();
+                    return;
                 }
                 // This replaces the process-wide protocol set rather than adding to it, and must
                 // run before any web request.
@@ -160,7 +163,7 @@ namespace CustomerPluginApp {
             log.Info("Exiting the app");
             // ReleaseMutex must run on the thread that created the mutex; Exit runs on the same
             // dispatcher thread as Startup.
-            one_app_mutex.ReleaseMutex();
+            one_app_mutex?.ReleaseMutex();
         }
 
         private static void SetUICultureBasedOnSystemLocale()

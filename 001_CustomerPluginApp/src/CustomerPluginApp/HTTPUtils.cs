@@ -40,6 +40,10 @@ namespace CustomerPluginApp
 
                     ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message, http_status_code);
                 }
+                else
+                {
+                    ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message);
+                }
 
             }
             App.log.Info(String.Format("Req_url:{0} - http_status:{1} - response:{2}", req_url_with_params, http_status_code, retVal));
@@ -66,6 +70,10 @@ namespace CustomerPluginApp
                     http_status_code = GetStatusCodeFromWebExceptionMSg(exp.Message);
                     ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message, http_status_code);
 
+                }
+                else
+                {
+                    ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message);
                 }
             }
             App.log.Info(String.Format("Req_url:{0} - http_status:{1} - response:{2}", webApiUrl+" data_to_post:"+json_data, http_status_code, retVal));

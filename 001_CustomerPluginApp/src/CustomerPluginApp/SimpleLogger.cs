@@ -145,7 +145,7 @@ namespace CustomerPluginApp
         {
             string pretext = "";
             string date = DateTime.Now.ToString(datetimeFormat);
-            string time = DateTime.Now.ToString("hh:mm:ss:ffff");
+            string time = DateTime.Now.ToString("HH:mm:ss:ffff");
             string methodName = GetMethodName();
             string Pid = Process.GetCurrentProcess().Id.ToString();
             switch (level)

@@ -26,8 +26,7 @@ namespace CustomerPluginApp
                 // Wait (block) for the child process to terminate
                 appl.WaitForExit();
 
-                if (File.Exists(dest_folder_path + "\\EvdezaMeeting\\CustomerPluginApp.exe"))
-                    status = true;
+                status = File.Exists(dest_folder_path + "\\EvdezaMeeting\\CustomerPluginApp.exe");
                 App.log.Info(String.Format("Unzip 7z source completed - time_taken:{0} - status:{1}", appl.ExitTime.ToString(), status));
             }
             catch (Exception exp)
