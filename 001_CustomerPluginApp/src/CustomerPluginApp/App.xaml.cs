@@ -144,13 +144,13 @@ namespace CustomerPluginApp {
                 // This replaces the process-wide protocol set rather than adding to it, and must
                 // run before any web request.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                MainWindow uninstaller_mw = new MainWindow();
+                MainWindow main_window = new MainWindow();
                 // Must run before the title is built, since it may replace org_name and app_title.
                 ProcessCmdLineArgs();
                 log.Info(String.Format("Title:{0} - orgname:{1}", app_title, org_name));
-                uninstaller_mw.Title = " " + app_title;
-                uninstaller_mw.Icon = BitmapFrame.Create(Application.GetResourceStream(new Uri("..\\Icons\\Assist-512-2.ico", UriKind.RelativeOrAbsolute)).Stream);
-                uninstaller_mw.Show();
+                main_window.Title = " " + app_title;
+                main_window.Icon = BitmapFrame.Create(Application.GetResourceStream(new Uri("..\\Icons\\Assist-512-2.ico", UriKind.RelativeOrAbsolute)).Stream);
+                main_window.Show();
             }
             catch (Exception ex) {
                 log.Info(String.Format("Exception occurred msg:{0} - exc:{1} - inn_exc:{2}", ex.Message, ex.ToString(), ex.InnerException?.ToString()));

@@ -36,7 +36,7 @@ namespace CustomerPluginApp
                 if (exp.Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
                     App.log.Info(String.Format("Exception occurred :{0}", exp.Message));
-                    http_status_code = GetStatusCodeFromWebExceptionMSg(exp.Message);
+                    http_status_code = GetStatusCodeFromWebExceptionMsg(exp.Message);
 
                     ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message, http_status_code);
                 }
@@ -67,7 +67,7 @@ namespace CustomerPluginApp
                 if (exp.Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
                     App.log.Info(String.Format("Exception occurred :{0}", exp.Message));
-                    http_status_code = GetStatusCodeFromWebExceptionMSg(exp.Message);
+                    http_status_code = GetStatusCodeFromWebExceptionMsg(exp.Message);
                     ErrorCodeHandler.GetErrorCodeHandlerInstance().setErrorCodeAndMsg(ErrorCodeHandler.ERRORCODE_TYPE.HTTP_ERROR, exp.GetType().ToString(), exp.Message, http_status_code);
 
                 }
@@ -80,7 +80,7 @@ namespace CustomerPluginApp
             return retVal;
         }
 
-        public static int GetStatusCodeFromWebExceptionMSg(string exception_msg)
+        public static int GetStatusCodeFromWebExceptionMsg(string exception_msg)
         {
             int http_status_code = 400;
             try

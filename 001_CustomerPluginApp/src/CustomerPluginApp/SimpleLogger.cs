@@ -14,15 +14,15 @@ namespace CustomerPluginApp
 
         private Dictionary<string, string> GlobalDiagnosticsContext;
         private readonly object fileLock = new Object();
-        readonly string log_fle_path;
+        readonly string log_file_path;
 
         public SimpleLogger(bool append=false)
         {
             InitGlobalparamsForLog ();
-            log_fle_path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\EvdezaMeeting\\log\\cxpluginapp" + FILE_EXT;
-            Directory.CreateDirectory(Path.GetDirectoryName(log_fle_path));
-            String buffer = log_fle_path + " is created.";
-            if (!File.Exists(log_fle_path))
+            log_file_path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\EvdezaMeeting\\log\\cxpluginapp" + FILE_EXT;
+            Directory.CreateDirectory(Path.GetDirectoryName(log_file_path));
+            String buffer = log_file_path + " is created.";
+            if (!File.Exists(log_file_path))
             {
                 append = false;
             }
@@ -32,10 +32,10 @@ namespace CustomerPluginApp
                 WriteLine(DateTime.Now.ToString(datetimeFormat) + " " + buffer, false);
             }
 
-            InitLogeHeader();
+            InitLogHeader();
         }
 
-        void InitLogeHeader()
+        void InitLogHeader()
         {
             WriteLine("\n\n****************************************************************************************************************************", true);
             if (GlobalDiagnosticsContext.ContainsKey("Application") &&
@@ -122,7 +122,7 @@ namespace CustomerPluginApp
 
             lock(fileLock)
             {
-                using (StreamWriter w = new StreamWriter(log_fle_path, append, Encoding.UTF8))
+                using (StreamWriter w = new StreamWriter(log_file_path, append, Encoding.UTF8))
                 {
                     w.WriteLine(text);
                 }
