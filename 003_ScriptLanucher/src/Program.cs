@@ -6,15 +6,13 @@ namespace ScriptLanucher
     {
         private static void RunPS(string psFilePath)
         {
-            string fileName = psFilePath;
-
             // The process is not awaited, so Main returns while PowerShell may still be running.
             Process.Start(new ProcessStartInfo()
             {
                 FileName = "powershell.exe",
                 Arguments =
                     "-NoProfile -ExecutionPolicy unrestricted -file \"" +
-                    fileName + "\"",
+                    psFilePath + "\"",
                 UseShellExecute = false
             });
         }

@@ -54,7 +54,7 @@ namespace CustomerPluginApp
         {
             try
             {
-                bool is_check_update_completed = check_for_update();
+                check_for_update();
             }
             catch (Exception exp)
             {

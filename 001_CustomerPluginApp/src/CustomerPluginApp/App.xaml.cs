@@ -55,11 +55,10 @@ namespace CustomerPluginApp {
             }
         }
 
-        private static Dictionary<String, String> ProcessCommandLineAndConvertAsDict(string[] cmdline)
+        private static Dictionary<String, String> ProcessCommandLineAndConvertAsDict(string[] cmdline_args)
         {
             Dictionary<String, String> cmdlineargs = new Dictionary<string, string>();
             try {
-                string[] cmdline_args = cmdline;
                 // Element 0 is the program path, so a single element means no flags were given.
                 if (cmdline_args.Length > 1) {
                     for (int i = 0; i < cmdline_args.Length; ++i) {

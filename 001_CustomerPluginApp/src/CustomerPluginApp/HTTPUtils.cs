@@ -58,8 +58,7 @@ namespace CustomerPluginApp
                 WebClient client = new WebClient();
                 client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
 
-                var dataStr = json_data;
-                retVal = client.UploadString(webApiUrl, dataStr);
+                retVal = client.UploadString(webApiUrl, json_data);
                 http_status_code = 200;
             }
             catch (System.Net.WebException exp)

@@ -63,7 +63,7 @@ namespace CustomerPluginApp
             GlobalDiagnosticsContext = new Dictionary<string, string>();
             GlobalDiagnosticsContext.Add("Application", Assembly.GetExecutingAssembly().GetName().Name);
             GlobalDiagnosticsContext.Add("Version", Assembly.GetExecutingAssembly().GetName().Version.ToString());
-            GlobalDiagnosticsContext.Add("MachineName", Environment.MachineName.ToString());
+            GlobalDiagnosticsContext.Add("MachineName", Environment.MachineName);
             GlobalDiagnosticsContext.Add("ProcessFullpath", Process.GetCurrentProcess().MainModule.FileName);
 
             OperatingSystem os = Environment.OSVersion;
@@ -132,9 +132,7 @@ namespace CustomerPluginApp
 
         string GetMethodName()
         {
-            string file_name = "";
             StackFrame frame = new StackFrame(3, true);
-            file_name = frame.GetFileName();
             string lineNo = frame.GetFileLineNumber().ToString();
             var method = new StackTrace(3).GetFrame(0).GetMethod();
             string MethodName = method.Name;
